@@ -1,9 +1,19 @@
 using Prism;
 using Prism.DryIoc;
+using Prism.Ioc;
 using Prism.Navigation;
 using Syncfusion.Licensing;
+using PrinoTra.Resx;
+using PrinoTra.ServiceImpelementations;
+using PrinoTra.Services;
 using PrinoTra.ViewModels;
+using PrinoTra.ViewModels.Add;
+using PrinoTra.ViewModels.Configuration;
+using PrinoTra.ViewModels.Search;
 using PrinoTra.Views;
+using PrinoTra.Views.Add;
+using PrinoTra.Views.Configuration;
+using PrinoTra.Views.Search;
 using Xamarin.Forms;
 
 namespace PrinoTra
@@ -30,14 +40,27 @@ namespace PrinoTra
             // exactly.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingViewModel>();
             containerRegistry.RegisterForNavigation<CalendarPage, CalendarViewModel>();
-            containerRegistry.RegisterForNavigation<AddEditEntityPage, AddEditEntityViewModel>();
-            containerRegistry.RegisterForNavigation<EntityListingPage, EntityListingViewModel>();
-            containerRegistry.RegisterForNavigation<EntityDetailsPage, EntityDetailsViewModel>();
-            containerRegistry.RegisterForNavigation<EntityPickerPage, EntityPickerViewModel>();
-            containerRegistry.RegisterForNavigation<RuleDisplayPage>();
-            containerRegistry.RegisterForNavigation<ExportPage, ExportViewModel>();
-            containerRegistry.RegisterForNavigation<AccountPage, AccountViewModel>();
-            containerRegistry.RegisterForNavigation<SettingsPage, SettingsViewModel>();
+            containerRegistry.RegisterForNavigation<TabbedContainerPage, TabContainerViewModel>();
+            containerRegistry.RegisterForNavigation<InstantSearchPage, InstantSearchViewModel>();
+            containerRegistry.RegisterForNavigation<AgendaPage, AgendaViewModel>();
+            containerRegistry.RegisterForNavigation<SearchOptionsPage, SearchOptionsViewModel>();
+            containerRegistry.RegisterForNavigation<SettingPage, SettingViewModel>();
+            containerRegistry.RegisterForNavigation<CalendarSelectionPage, CalendarSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<WorkingPlanPage, WorkingPlanViewModel>();
+            containerRegistry.RegisterForNavigation<DayWorkingHoursPage, DayWorkingHoursViewModel>();
+            containerRegistry.RegisterForNavigation<DaysOffPage, DaysOffViewModel>();
+            containerRegistry.RegisterForNavigation<OvertimePage, OvertimeViewModel>();
+            containerRegistry.RegisterForNavigation<CommonAppointmentDurationsPage, CommonAppointmentDurationsViewModel>();
+            containerRegistry.RegisterForNavigation<LanguageSelectionPage, LanguageSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<AddAppointmentPage, AddAppointmentViewModel>();
+
+            // The settings, calendar and helper services hold state, so each has one instance.
+            containerRegistry.RegisterSingleton<IHelperService, HelperService>();
+            containerRegistry.RegisterSingleton<ISettingsService, SettingsService>();
+            containerRegistry.RegisterSingleton<ICalendarService, CalendarService>();
+            containerRegistry.Register<IMessageService, MessageService>();
+            // XAML and view-model constructors read ResourceLoader.Instance, which this creates.
+            containerRegistry.RegisterInstance(new ResourceLoader(AppResources.ResourceManager));
         }
     }
 }

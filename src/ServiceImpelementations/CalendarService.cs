@@ -1,4 +1,5 @@
 using Plugin.Calendars;
+using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Prism.Services.Dialogs;
 using System;

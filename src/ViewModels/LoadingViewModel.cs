@@ -33,7 +33,7 @@ namespace PrinoTra.ViewModels
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     IsLoading = false;
-                    NavigationService.NavigateAsync($"{nameof(Views.TabbedContainerPage)}");
+                    NavigationService.NavigateAsync($"{nameof(Views.Search.TabbedContainerPage)}");
                 });
             });
 

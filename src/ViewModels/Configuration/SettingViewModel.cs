@@ -5,6 +5,7 @@ using PrinoTra.Resx;
 using PrinoTra.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ResourceLoader = PrinoTra.Resx.ResourceLoader;
 
 namespace PrinoTra.ViewModels.Configuration
 {

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Prism.Navigation;
 using Prism.Services;
-using PrinoTra.Interfaces;
 using PrinoTra.Models;
 using PrinoTra.Resx;
 using PrinoTra.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ResourceLoader = PrinoTra.Resx.ResourceLoader;
 
 namespace PrinoTra.ViewModels.Configuration
 {

@@ -163,7 +163,7 @@ namespace PrinoTra.ViewModels.Search
             if (!currentEvent.IsAvailable) return;
             NavigationParameters navParameters = new NavigationParameters();
             navParameters.Add("dateTime", currentEvent.Start);
-            NavigationService.NavigateAsync($"{nameof(Views.AddAppointmentPage)}", navParameters);
+            NavigationService.NavigateAsync($"{nameof(Views.Add.AddAppointmentPage)}", navParameters);
         }
 
         private void FillData()
@@ -272,7 +272,7 @@ namespace PrinoTra.ViewModels.Search
 
         private void GoToConfigurationClicked(object obj)
         {
-            NavigationService.NavigateAsync($"{nameof(Views.SettingPage)}");
+            NavigationService.NavigateAsync($"{nameof(Views.Configuration.SettingPage)}");
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)

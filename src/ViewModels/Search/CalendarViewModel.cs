@@ -1,3 +1,4 @@
+using Prism;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Navigation;

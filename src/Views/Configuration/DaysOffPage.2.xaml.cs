@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Configuration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DaysOffPage : ContentPage
     {
         private SfBusyIndicator busyindicator;
@@ -172,10 +171,10 @@ namespace PrinoTra.Views.Configuration
             dataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor { PropertyName = "Year" });
             years.DataSource = dataSource;
 
-            var groupHeaderLoader = new GroupHeaderTemplateLoader { root = this };
-            var groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
-            groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, years, grid, this };
-            years.GroupHeaderTemplate = groupHeaderTemplate;
+            // The item template finds the list by name to reach the page's view model.
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, new Xamarin.Forms.Internals.NameScope());
+            Xamarin.Forms.Internals.NameScope.GetNameScope(this).RegisterName("years", years);
+            years.GroupHeaderTemplate = CreateGroupHeaderTemplate();
 
             var itemLoader = new ItemTemplateLoader { root = this };
             var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);

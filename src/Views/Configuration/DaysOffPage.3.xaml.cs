@@ -11,23 +11,6 @@ namespace PrinoTra.Views.Configuration
 {
     public partial class DaysOffPage
     {
-        protected override bool OnBackButtonPressed()
-        {
-            var daysOffViewModel = BindingContext as DaysOffViewModel;
-
-            if (daysOffViewModel == null)
-            {
-                // Without a DaysOffViewModel, false lets the default back navigation run.
-                return false;
-            }
-
-            daysOffViewModel.GoBackPressedCommand.Execute(null);
-
-            // Returning true consumes the back press, so the page is not popped by the platform;
-            // the view model's command decides whether and how to navigate.
-            return true;
-        }
-
         private DataTemplate CreateGroupHeaderTemplate()
         {
             // The factory runs once per header, so each group gets its own label and grid.

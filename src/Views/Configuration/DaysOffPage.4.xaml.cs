@@ -2,13 +2,17 @@ using System.Linq;
 using Syncfusion.XForms.Buttons;
 using PrinoTra.Controls;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace PrinoTra.Views.Configuration
 {
     public partial class DaysOffPage : ContentPage
     {
-        private sealed partial class ab
+        private sealed partial class ItemTemplateLoader
         {
+            internal DaysOffPage root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list row. The item itself is the binding context, so both the label and
             /// the command parameter bind to ".".

@@ -12,6 +12,11 @@ namespace PrinoTra.Views.Configuration
 {
 	public partial class OvertimePage : ContentPage
 	{
+		private SfBusyIndicator busyindicator;
+		private SfDatePicker datePicker;
+		private Label validationLabel;
+		private SfListView years;
+
 		/// <summary>
 		/// Page layout is built in code; static resources must be merged into Resources before any
 		/// FindStaticResource call, or lookups fall back to application resources.
@@ -150,17 +155,8 @@ namespace PrinoTra.Views.Configuration
 			dataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor { PropertyName = "Year" });
 			years.SetValue(SfListView.DataSourceProperty, dataSource);
 
-			var groupHeaderLoader = new GroupHeaderTemplateLoader();
-			var groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
-			groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, years, layoutGrid, this };
-			groupHeaderLoader.root = this;
-			years.SetValue(SfListView.GroupHeaderTemplateProperty, groupHeaderTemplate);
-
-			var itemLoader = new ItemTemplateLoader();
-			var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
-			itemLoader.parentValues = new object[] { itemTemplate, years, layoutGrid, this };
-			itemLoader.root = this;
-			years.SetValue(SfListView.ItemTemplateProperty, itemTemplate);
+			years.SetValue(SfListView.GroupHeaderTemplateProperty, CreateGroupHeaderTemplate());
+			years.SetValue(SfListView.ItemTemplateProperty, new DataTemplate(CreateInclusionDayCell));
 
 			layoutGrid.Children.Add(years);
 

@@ -1,18 +1,12 @@
 using Syncfusion.DataSource.Extensions;
-using PrinoTra.Constants;
 using PrinoTra.ViewModels.Configuration;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Configuration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OvertimePage : ContentPage
     {
-        public OvertimePage()
-        {
-        }
-
         /// <summary>
         /// Only this constructor loads the XAML and sets the view model.
         /// </summary>

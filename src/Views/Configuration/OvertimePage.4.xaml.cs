@@ -5,18 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Configuration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OvertimePage : ContentPage
     {
-        private object FindResource(string key)
-        {
-            // Page resources take precedence; otherwise the application dictionary is used, and
-            // its indexer throws if the key exists in neither.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         /// <summary>
         /// Builds one row: icon spanning two rows at left, day name over hours in the stretching
         /// middle column, remove button at right, separator across the third row.

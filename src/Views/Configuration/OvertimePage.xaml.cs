@@ -1,7 +1,6 @@
 using Syncfusion.SfBusyIndicator.XForms;
 using Syncfusion.SfPicker.XForms;
 using Syncfusion.XForms.Pickers;
-using PrinoTra.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,35 +1,21 @@
 using System;
 using PrinoTra.Models;
 using PrinoTra.ViewModels.Configuration;
-using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PrinoTra.Business;
 
 
 namespace PrinoTra.Views.Configuration
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingPage
 	{
 		public SettingPage()
 		{
 			try
 			{
-				__InitComponentRuntime();
+				InitializeComponent();
 
-				// Only the dark theme is matched; every other value, including unspecified, falls
-				// back to the light background.
-				switch (Platform.AppTheme)
-				{
-					case OSAppTheme.Dark:
-						this.BackgroundColor = ApplicationColors.UserConfig.ScreenBackgroundDark;
-						break;
-					default:
-						this.BackgroundColor = ApplicationColors.UserConfig.ScreenBackgroundLigth;
-						break;
-				}
 				BackgroundColor = settingPage.BackgroundColor;
 
 			}
@@ -37,7 +23,7 @@ namespace PrinoTra.Views.Configuration
 			{
 				// Any failure while building the page is reported rather than rethrown, so the
 				// page still opens, possibly partly initialised.
-				Crashes.TrackError(exception);
+				Console.Error.WriteLine(exception);
 			}
 		}
 	}

@@ -12,6 +12,8 @@ namespace PrinoTra.Views.Configuration
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingPage : ContentPage
     {
+        private SettingPage settingPage;
+
         /// <summary>
         /// Every row below reads styles and icons through FindStaticResource, so the style
         /// dictionary has to be added to Resources before any row is built.

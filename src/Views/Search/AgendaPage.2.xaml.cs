@@ -3,7 +3,6 @@ using System.Reflection;
 using PrinoTra.Actions;
 using PrinoTra.Controls;
 using PrinoTra.Converters;
-using PrinoTra.Interfaces;
 using PrinoTra.Models;
 using PrinoTra.Resx;
 using PrinoTra.ViewModels.Search;
@@ -16,45 +15,10 @@ using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Search
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AgendaPage : ContentPage
     {
         private SfPullToRefresh pullToRefresh;
         private SfListView events;
-
-        private AgendaPage()
-        {
-            InitializeComponent();
-        }
-        public AgendaPage(IShareBehavior shareBehavior, AgendaViewModel viewModel, Event selectedEvent = null) : this()
-        {
-            viewModel.Title = viewModel.OriginalSearchRange.FromDateTimeData.FormattedString;
-			BindingContext = viewModel;
-
-            if (selectedEvent != null)
-            {
-                // The callback is attached only while an even scroll is still pending, so the busy
-                // state is cleared once that scroll reaches its item.
-                if (viewModel.BeginEventScroll.IsEvenScroll && viewModel.BeginEventScroll.IsActionCompleted == false)
-                {
-                    viewModel.BeginEventScroll.ItemScrolledCallback = (sender, e) =>
-                    {
-                        shareBehavior.SetIsBusy(false);
-                    };
-                }
-            }
-        }
-
-        protected override bool OnBackButtonPressed()
-        {
-            // Without an AgendaViewModel context, the default back navigation applies.
-            if(!(BindingContext is AgendaViewModel viewModel)) return base.OnBackButtonPressed();
-
-            viewModel.ExitViewAgendaCommand?.Execute(null);
-            // Returning true consumes the hardware back press, so leaving the page is left
-            // entirely to ExitViewAgendaCommand.
-            return true;
-        }
 
         private void InitializeComponent()
         {
@@ -162,8 +126,11 @@ namespace PrinoTra.Views.Search
             };
             events.SetBinding(IsVisibleProperty, new Binding("HasEvents"));
             events.SetBinding(SfListView.ItemsSourceProperty, new Binding("DisplayedEvents"));
-            events.GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderView);
-            events.ItemTemplate = new DataTemplate(CreateEventItemView);
+            // The item template finds the list by name to reach the page's view model.
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, new Xamarin.Forms.Internals.NameScope());
+            Xamarin.Forms.Internals.NameScope.GetNameScope(this).RegisterName("events", events);
+            events.GroupHeaderTemplate = LoadDataTemplate();
+            events.ItemTemplate = new DataTemplate(new m { parentValues = new object[] { events, contentGrid, rootGrid, this } }.LoadDataTemplate);
 
             contentGrid.Children.Add(events);
             rootGrid.Children.Add(contentGrid);

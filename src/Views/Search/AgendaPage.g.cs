@@ -3,10 +3,13 @@ namespace PrinoTra.Views.Search {
     using PrinoTra.Resx;
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
+    using ResourceLoader = PrinoTra.Resx.ResourceLoader;
     
     
     public partial class AgendaPage : global::Xamarin.Forms.ContentPage {
         private sealed partial class m {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate() {
                 var grid = new TapAnimationGrid();
                 var cell = new ViewCell();

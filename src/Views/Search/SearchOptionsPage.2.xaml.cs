@@ -13,17 +13,10 @@ using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Search
 {
-    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchOptionsPage : ContentPage
     {
         private SfListView durations;
         private SfListView dateUntilOptions;
-
-        public SearchOptionsPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code. The merged Styles.xaml dictionary and the uppercase converter
@@ -65,11 +58,11 @@ namespace PrinoTra.Views.Search
             content.Children.Add(new BoxView { Style = (Style)FindStaticResource("SeparatorStyle") });
 
             content.Children.Add(CreateSectionLabel("[COMMON_APPOINTMENT_DURATIONS].Value"));
-            durations = CreateOptionsList("durations", "CommonDurations", LayoutOptions.Start, LoadDurationTemplate);
+            durations = CreateOptionsList("durations", "CommonDurations", LayoutOptions.Start, CreateCommonDurationTemplate());
             content.Children.Add(durations);
 
             content.Children.Add(CreateSectionLabel("[SEARCH_MONTHS].Value"));
-            dateUntilOptions = CreateOptionsList("dateUntilOptions", "DateUntilOptions", LayoutOptions.FillAndExpand, LoadDateUntilOptionTemplate);
+            dateUntilOptions = CreateOptionsList("dateUntilOptions", "DateUntilOptions", LayoutOptions.FillAndExpand, CreateDateUntilOptionTemplate());
             content.Children.Add(dateUntilOptions);
 
             Content = new ScrollView { Content = content };
@@ -185,7 +178,7 @@ namespace PrinoTra.Views.Search
         /// One setup shared by both option lists. Scrolling is turned off because the lists sit
         /// inside the page's ScrollView, and AutoFitMode.Height lets each row size itself.
         /// </summary>
-        private SfListView CreateOptionsList(string name, string itemsSourcePath, LayoutOptions verticalOptions, Func<object> loadTemplate)
+        private SfListView CreateOptionsList(string name, string itemsSourcePath, LayoutOptions verticalOptions, DataTemplate itemTemplate)
         {
             var list = new SfListView
             {
@@ -205,7 +198,7 @@ namespace PrinoTra.Views.Search
             list.SelectionBackgroundColor = (Color)FindStaticResource("Gray-100");
             // The template factory runs once per realized item, so each row gets its own view
             // tree.
-            list.SetValue(SfListView.ItemTemplateProperty, new DataTemplate(loadTemplate));
+            list.SetValue(SfListView.ItemTemplateProperty, itemTemplate);
             return list;
         }
 

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Search
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchOptionsPage : ContentPage
     {
-        public SearchOptionsPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateCommonDurationTemplate()
         {
             return new DataTemplate(() =>
@@ -68,20 +62,6 @@ namespace PrinoTra.Views.Search
 
                 return new ViewCell { View = grid };
             });
-        }
-
-        /// <summary>
-        /// Page resources take precedence; otherwise falls back to application resources, whose
-        /// indexer throws if the key is absent there too.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

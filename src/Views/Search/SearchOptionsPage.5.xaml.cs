@@ -1,15 +1,12 @@
 using Syncfusion.XForms.Buttons;
 using PrinoTra.Controls;
 using PrinoTra.Models;
-using PrinoTra.Shared.Application.Interfaces;
 using PrinoTra.ViewModels.Search;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PrinoTra.Views.Search
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public partial class SearchOptionsPage : ContentPage
     {
         private DataTemplate CreateDateUntilOptionTemplate()
