@@ -1,0 +1,194 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using PrinoTra.Models;
+using Xunit;
+using static PrinoTra.Tests.TestDevice;
+
+namespace PrinoTra.Tests
+{
+    /// <summary>
+    /// One test a job, each started as the example starts the app: new App() on the phone stand-in.
+    /// </summary>
+    public class JobTests
+    {
+        private static readonly CultureInfo English = new CultureInfo("en");
+        private static readonly DateTime Tomorrow = Today.AddDays(1);
+
+        /// <summary>Busy from the start of today until 10:00 tomorrow, so the closest slot is fixed.</summary>
+        private static readonly object BusyUntilTomorrow = Busy("morning", Today, Tomorrow.AddHours(10));
+
+        private static string LongDate(DateTime date) => date.ToString("D", English);
+
+        [Fact]
+        public void StartShowsTheTabsAndAsksForConfiguration()
+        {
+            using (var device = new TestDevice())
+            {
+                var screen = device.Start().Screen();
+
+                Assert.Contains("tabs: 1 Instant search [selected] | 2 Agenda | 3 Calendar", screen);
+                Assert.Contains("Calendar and working plan are required", screen);
+                Assert.Null(device.SavedSettings.CurrentCalendar);
+            }
+        }
+
+        [Fact]
+        public void InstantSearchShowsTheClosestSlotAndRefreshes()
+        {
+            using (var device = new TestDevice(Plan(), BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                var screen = phone.Screen();
+                Assert.Contains(LongDate(Tomorrow), screen);
+                Assert.Contains("10:00 - 23:59", screen);
+
+                System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), Newtonsoft.Json.JsonConvert.SerializeObject(new
+                {
+                    Calendars = new[] { new { ExternalID = "work", Name = "Work", CanEditEvents = true } },
+                    Events = new[] { BusyUntilTomorrow, Busy("later", Tomorrow.AddHours(10), Tomorrow.AddHours(12)) }
+                }));
+                phone.Tap("Pull to refresh");
+
+                Assert.Contains("12:00 - 23:59", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void AgendaListsSlotsByDateAndOpensTheAddPage()
+        {
+            using (var device = new TestDevice(Plan(s => s.IsShowOccupiedEvents = true), BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                phone.Tab(2);
+                var screen = phone.Screen();
+                Assert.Contains(LongDate(Tomorrow), screen);
+                Assert.Contains("Busy morning", screen);
+
+                phone.Tap("10:00 - 23:59");
+
+                Assert.Contains("== Add appointment ==", phone.Screen());
+                Assert.Contains(LongDate(Tomorrow), phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void CalendarShowsTheMonthsFreeDaysAndOpensTheAddPage()
+        {
+            using (var device = new TestDevice(Plan(), BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                phone.Tab(3);
+                var screen = phone.Screen();
+                Assert.Contains(Today.ToString("MMMM yyyy", English), screen);
+                Assert.Contains("10:00 - 23:59", screen);
+
+                phone.Tap("Create appointment");
+
+                Assert.Contains("== Add appointment ==", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void AddAppointmentCreatesTheEventAndRecalculates()
+        {
+            using (var device = new TestDevice(Plan(), BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                phone.Tap("Create appointment");
+                phone.Tap("Add appointment");
+                Assert.Contains("Summary is required", phone.Screen());
+                Assert.Single(device.SavedEvents);
+
+                phone.Enter("10:00", "11:30");
+                phone.Enter("15", "45");
+                phone.Enter("Summary", "Review");
+                phone.Tap("Add appointment");
+                Assert.Contains("Appointment was created successfully in Work.", phone.Screen());
+                phone.Tap("Ok");
+
+                var created = device.SavedEvents.Single(e => (string)e["Name"] == "Review");
+                Assert.Equal(Tomorrow.AddHours(11.5), (DateTime)created["Start"]);
+                Assert.Equal(Tomorrow.AddHours(12.25), (DateTime)created["End"]);
+                var screen = phone.Screen();
+                Assert.Contains("tabs: 1 Instant search", screen);
+                Assert.Contains("10:00 - 11:30", screen);
+            }
+        }
+
+        [Fact]
+        public void ToolbarOpensSettingsAndSearchOptions()
+        {
+            using (var device = new TestDevice(Plan(), BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                Assert.Contains("== Settings ==", phone.Screen());
+                phone.Back();
+                phone.Tap("{Tune}");
+                Assert.Contains("== Search options ==", phone.Screen());
+                phone.Back();
+                Assert.Contains("10:00 - 23:59", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void SearchOptionsAreSavedAndCloseThePage()
+        {
+            var plan = Plan(s => s.CommonDurations.Add(new CommonDuration { Minutes = 30 }));
+            using (var device = new TestDevice(plan, BusyUntilTomorrow))
+            {
+                var phone = device.Start();
+                phone.Tap("{Tune}");
+                phone.Tap("Include occupied events");
+                Assert.Contains("tabs:", phone.Screen());
+                phone.Tap("{Tune}");
+                phone.Tap("Ignore all day events");
+                phone.Tap("{Tune}");
+                phone.Tap("30 Minute");
+                phone.Tap("{Tune}");
+                phone.Tap("Next two months");
+
+                var saved = device.SavedSettings;
+                Assert.True(saved.IsShowOccupiedEvents);
+                Assert.True(saved.IsIgnoreAllDayEvents);
+                Assert.True(saved.CommonDurations.Single().IsSelectedInList);
+                Assert.Equal(1, saved.SelectedDateUntilOptionIndex);
+            }
+        }
+
+        [Fact]
+        public void SettingsMenuWarnsWhileNoCalendarIsChosen()
+        {
+            using (var device = new TestDevice())
+            {
+                var phone = device.Start();
+                phone.Tap("Settings");
+                Assert.Contains("Pick a calendar | {Exclamation}", phone.Screen());
+            }
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                Assert.DoesNotContain("{Exclamation}", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void CalendarSelectionSavesAnEditableCalendarOnly()
+        {
+            using (var device = new TestDevice())
+            {
+                var phone = device.Start();
+                phone.Tap("Settings");
+                phone.Tap("Pick a calendar");
+                phone.Tap("Holidays");
+                Assert.Null(device.SavedSettings.CurrentCalendar);
+
+                phone.Tap("Work");
+
+                Assert.Equal("work", device.SavedSettings.CurrentCalendar.Id);
+            }
+        }
+    }
+}
