@@ -190,5 +190,140 @@ namespace PrinoTra.Tests
                 Assert.Equal("work", device.SavedSettings.CurrentCalendar.Id);
             }
         }
+
+        [Fact]
+        public void WorkingPlanEditsADaysPeriodsAndWorkingDaySwitch()
+        {
+            using (var device = new TestDevice())
+            {
+                var phone = device.Start();
+                phone.Tap("Settings");
+                phone.Tap("Working plan");
+                Assert.Contains("Monday | Working hours: 09:00 - 17:00", phone.Screen());
+                phone.Tap("Monday");
+                phone.Enter("time: 09:00", "07:00");
+                phone.Enter("time: 18:00", "08:30");
+                phone.Tap("{Ok}");
+                Assert.Contains("07:00 - 08:30", phone.Screen());
+                phone.Tap(Find(phone, "09:00 - 17:00") + 1);
+                Assert.Equal("07:00 - 08:30", Monday(device).WorkHours.Single().ToString());
+
+                phone.Tap("switch: on");
+                Assert.True(Monday(device).IsExclusion);
+                phone.Back();
+                Assert.Contains("Monday | You don't work", phone.Screen());
+            }
+        }
+
+        private static WeekDay Monday(TestDevice device) => device.SavedSettings.WeekDays.Single(d => d.Value == "Mon");
+
+        /// <summary>The number of the first input whose line shows the text.</summary>
+        private static int Find(Platform.Phone phone, string text) =>
+            int.Parse(phone.Screen().Split('\n').First(l => l.Contains(text) && l.Contains("[")).Split('[', ']')[1]);
+
+        [Fact]
+        public void DaysOffAreAddedListedByYearAndRemoved()
+        {
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                phone.Tap("Days off");
+                phone.Tap("Add day off");
+                phone.Enter("date:", Today.AddDays(3).ToString("yyyy-MM-dd"));
+                phone.Tap("button: OK");
+                var screen = phone.Screen();
+                Assert.Contains($"{Today.AddDays(3).Year}\n", screen);
+                Assert.Contains(LongDate(Today.AddDays(3)), screen);
+                Assert.Equal(Today.AddDays(3), device.SavedSettings.ExceptionYears.Single().Exclusions.Single().Date);
+
+                phone.Tap("{Cancel}");
+
+                Assert.DoesNotContain(LongDate(Today.AddDays(3)), phone.Screen());
+                Assert.Empty(device.SavedSettings.ExceptionYears.Single().Exclusions);
+            }
+        }
+
+        [Fact]
+        public void OvertimeIsAddedWithADefaultPeriodAndEditable()
+        {
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                phone.Tap("Overtime");
+                phone.Tap("Add overtime");
+                phone.Enter("date:", Today.AddDays(4).ToString("yyyy-MM-dd"));
+                phone.Tap("button: OK");
+                Assert.Contains($"{LongDate(Today.AddDays(4))} | Working hours: 09:00 - 17:00", phone.Screen());
+
+                phone.Tap(LongDate(Today.AddDays(4)));
+                Assert.Contains($"== {LongDate(Today.AddDays(4))} ==", phone.Screen());
+                phone.Tap("{Cancel}");
+                phone.Back();
+
+                Assert.Contains("No working hours", phone.Screen());
+                Assert.Empty(device.SavedSettings.ExceptionYears.Single().Inclusions.Single().WorkHours);
+                phone.Tap("{Cancel}");
+                Assert.Empty(device.SavedSettings.ExceptionYears.Single().Inclusions);
+            }
+        }
+
+        [Fact]
+        public void CommonDurationsAreAddedThroughThePopupAndRemoved()
+        {
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                phone.Tap("Common appointment durations");
+                phone.Tap("Add duration");
+                phone.Enter("entry: 5", "20");
+                phone.Tap("button: Ok");
+                Assert.Contains("20 Minute", phone.Screen());
+                Assert.Equal(20, device.SavedSettings.CommonDurations.Single().Minutes);
+
+                phone.Tap("{Cancel}");
+
+                Assert.DoesNotContain("20 Minute", phone.Screen());
+                Assert.Empty(device.SavedSettings.CommonDurations);
+            }
+        }
+
+        [Fact]
+        public void LanguageSwitchesAtOnceAndReturnsToTheStart()
+        {
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                phone.Tap("Language");
+                phone.Tap("Ελληνικά");
+
+                var screen = phone.Screen();
+                Assert.Contains("tabs: 1 Άμεση αναζήτηση [selected] | 2 Ατζέντα | 3 Ημερολόγιο", screen);
+                Assert.Equal("el", device.SavedSettings.Locale);
+                Assert.Contains("tabs: 1 Άμεση αναζήτηση", device.Start().Screen());
+            }
+        }
+
+        [Fact]
+        public void ResetClearsTheSettingsAfterConfirmation()
+        {
+            using (var device = new TestDevice(Plan()))
+            {
+                var phone = device.Start();
+                phone.Tap("{Cogs}");
+                phone.Tap("Reset settings");
+                phone.Tap("alert: No");
+                Assert.Equal("work", device.SavedSettings.CurrentCalendar.Id);
+
+                phone.Tap("Reset settings");
+                phone.Tap("alert: Yes");
+
+                Assert.Contains("Calendar and working plan are required", phone.Screen());
+                Assert.Null(device.SavedSettings.CurrentCalendar);
+            }
+        }
     }
 }
