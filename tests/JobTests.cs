@@ -105,7 +105,7 @@ namespace PrinoTra.Tests
                 phone.Enter("Summary", "Review");
                 phone.Tap("Add appointment");
                 Assert.Contains("Appointment was created successfully in Work.", phone.Screen());
-                phone.Tap("Ok");
+                phone.Tap("alert: Ok");
 
                 var created = device.SavedEvents.Single(e => (string)e["Name"] == "Review");
                 Assert.Equal(Tomorrow.AddHours(11.5), (DateTime)created["Start"]);

@@ -126,6 +126,7 @@ namespace Platform
         public void Tab(int n) => Act(s =>
         {
             var tabs = s.Tabs ?? throw new ArgumentException("No tabs on this screen.");
+            if (s.Alerts.Count > 0) throw new ArgumentException("An alert is open: answer it first.");
             if (n < 1 || n > tabs.Children.Count) throw new ArgumentException($"No tab {n}.");
             return () => tabs.CurrentPage = tabs.Children[n - 1];
         });

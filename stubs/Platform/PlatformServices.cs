@@ -120,8 +120,9 @@ namespace Platform
         public void QuitApplication() => Console.Error.WriteLine("(quit requested)");
         public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore();
 
+        // This phone has no network.
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
-            new HttpClient().GetStreamAsync(uri, cancellationToken);
+            Task.FromException<Stream>(new NotSupportedException($"no network to fetch {uri}"));
 
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
         {

@@ -96,6 +96,8 @@ namespace Platform
 
         void Add(int depth, string line, Action tap, Func<string, Action> enter, bool enabled = true)
         {
+            // An open alert is modal: the page under it takes no input until it is answered.
+            if (Alerts.Count > 0 && !line.StartsWith("alert:")) enabled = false;
             if (!enabled) line += " (disabled)";
             inputs.Add(new Input(line, tap, enter, enabled));
             Line(depth, $"[{inputs.Count}] {line}");

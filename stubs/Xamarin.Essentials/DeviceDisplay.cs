@@ -1,29 +1,16 @@
-// Stand-in for Xamarin.Essentials' DeviceDisplay: a portrait phone screen (1080x1920, density 2.625);
-// setting MainDisplayInfo (e.g. a rotation) raises MainDisplayInfoChanged.
+// Stand-in for Xamarin.Essentials' DeviceDisplay: the phone stand-in's display, always portrait; it
+// never turns, so MainDisplayInfoChanged is never raised.
 using System;
 
 namespace Xamarin.Essentials
 {
     public enum DisplayOrientation { Unknown, Portrait, Landscape }
 
-    public enum DisplayRotation { Unknown, Rotation0, Rotation90, Rotation180, Rotation270 }
-
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation, DisplayRotation rotation)
-        {
-            Width = width;
-            Height = height;
-            Density = density;
-            Orientation = orientation;
-            Rotation = rotation;
-        }
+        public DisplayInfo(DisplayOrientation orientation) => Orientation = orientation;
 
-        public double Width { get; }
-        public double Height { get; }
-        public double Density { get; }
         public DisplayOrientation Orientation { get; }
-        public DisplayRotation Rotation { get; }
     }
 
     public class DisplayInfoChangedEventArgs : EventArgs
@@ -35,19 +22,10 @@ namespace Xamarin.Essentials
 
     public static class DeviceDisplay
     {
-        private static DisplayInfo mainDisplayInfo =
-            new DisplayInfo(1080, 1920, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(DisplayOrientation.Portrait);
 
+#pragma warning disable CS0067 // the display never turns
         public static event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged;
-
-        public static DisplayInfo MainDisplayInfo
-        {
-            get => mainDisplayInfo;
-            set
-            {
-                mainDisplayInfo = value;
-                MainDisplayInfoChanged?.Invoke(null, new DisplayInfoChangedEventArgs(value));
-            }
-        }
+#pragma warning restore CS0067
     }
 }
