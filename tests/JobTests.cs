@@ -104,7 +104,7 @@ namespace PrinoTra.Tests
                 phone.Enter("15", "45");
                 phone.Enter("Summary", "Review");
                 phone.Tap("Add appointment");
-                Assert.Contains("Appointment was created successfully in Work.", phone.Screen());
+                Assert.Contains("Appointment was created successfully.", phone.Screen());
                 phone.Tap("alert: Ok");
 
                 var created = device.SavedEvents.Single(e => (string)e["Name"] == "Review");
@@ -199,8 +199,8 @@ namespace PrinoTra.Tests
                 var phone = device.Start();
                 phone.Tap("Settings");
                 phone.Tap("Working plan");
-                Assert.Contains("Monday | Working hours: 09:00 - 17:00", phone.Screen());
-                phone.Tap("Monday");
+                Assert.Contains("Mon | Working hours: 09:00 - 17:00", phone.Screen());
+                phone.Tap("Mon |");
                 phone.Enter("time: 09:00", "07:00");
                 phone.Enter("time: 18:00", "08:30");
                 phone.Tap("{Ok}");
@@ -211,7 +211,7 @@ namespace PrinoTra.Tests
                 phone.Tap("switch: on");
                 Assert.True(Monday(device).IsExclusion);
                 phone.Back();
-                Assert.Contains("Monday | You don't work", phone.Screen());
+                Assert.Contains("Mon | You don't work", phone.Screen());
             }
         }
 

@@ -79,7 +79,7 @@ namespace PrinoTra.Tests
                 var phone = device.Start();
                 phone.Tap("Settings");
                 phone.Tap("Working plan");
-                phone.Tap("Tuesday");
+                phone.Tap("Tue |");
                 phone.Enter("time: 09:00", "19:00");
                 Assert.Contains("Start time must be before end time", phone.Screen());
                 phone.Tap("{Ok}");

@@ -334,7 +334,7 @@ namespace PrinoTra.ServiceImpelementations
             {
                 // Each time the user confirms, the whole check and request runs again, with no
                 // limit on retries. Declining returns the non-granted status.
-                bool dialogResult = await dialogService.ConfirmAsync("You have to grant permissions to Calenda");
+                bool dialogResult = await dialogService.ConfirmAsync("You have to grant permissions to Calendar");
                 if (dialogResult)
                 {
                     return await RequestPermissionIfRequiredAsync();
