@@ -191,10 +191,12 @@ namespace PrinoTra.Tests
                 phone.Tap("Pick a calendar");
                 phone.Tap("Holidays");
                 Assert.Null(device.SavedSettings.CurrentCalendar);
+                Assert.DoesNotContain("{Ok}", phone.Screen());
 
                 phone.Tap("Work");
 
                 Assert.Equal("work", device.SavedSettings.CurrentCalendar.Id);
+                Assert.Contains("Work | me@example.org\n  [2] button: {Ok}", phone.Screen());
             }
         }
 
