@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PrinoTra.Models;
@@ -24,10 +23,7 @@ namespace PrinoTra.Tests
 
         private static async Task<CalendarService> Service(TestDevice device)
         {
-            EnsureResourceLoader();
-            var settingsService = new SettingsService(new HelperService());
-            await settingsService.InitializeApp();
-            return new CalendarService(settingsService, new NoDialog());
+            return new CalendarService(await LoadSettings(), new NoDialog());
         }
 
         private static async Task<List<Event>> Scan(Settings settings, DateTime from, DateTime until, params object[] events)
@@ -110,11 +106,7 @@ namespace PrinoTra.Tests
                 var service = await Service(device);
                 Assert.Single(await service.CalculateSpareTime(Day, Day.GetEndOfDay()));
                 await Task.Delay(200);
-                File.WriteAllText(Path.Combine(device.Folder, "calendars.json"), Newtonsoft.Json.JsonConvert.SerializeObject(new
-                {
-                    Calendars = new[] { new { ExternalID = "work", Name = "Work", CanEditEvents = true } },
-                    Events = new[] { Busy("late", Day.AddHours(12), Day.AddHours(13)) }
-                }));
+                device.WriteEvents(Busy("late", Day.AddHours(12), Day.AddHours(13)));
 
                 Assert.Single(await service.CalculateSpareTime(Day, Day.GetEndOfDay()));
                 service.ResetSpareTimeCalculationTime();

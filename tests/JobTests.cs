@@ -43,7 +43,7 @@ namespace PrinoTra.Tests
                 Assert.Contains(LongDate(Tomorrow), screen);
                 Assert.Contains("10:00 - 23:59", screen);
 
-                WriteEvents(device, BusyUntilTomorrow, Busy("later", Tomorrow.AddHours(10), Tomorrow.AddHours(12)));
+                device.WriteEvents(BusyUntilTomorrow, Busy("later", Tomorrow.AddHours(10), Tomorrow.AddHours(12)));
                 phone.Tap("Pull to refresh");
 
                 Assert.Contains("12:00 - 23:59", phone.Screen());
@@ -126,18 +126,12 @@ namespace PrinoTra.Tests
                 phone.Back();
                 Assert.Contains("10:00 - 23:59", phone.Screen());
 
-                WriteEvents(device, BusyUntilTomorrow, Busy("later", Tomorrow.AddHours(10), Tomorrow.AddHours(12)));
+                device.WriteEvents(BusyUntilTomorrow, Busy("later", Tomorrow.AddHours(10), Tomorrow.AddHours(12)));
                 phone.Tap("{Refresh}");
                 Assert.Contains("12:00 - 23:59", phone.Screen());
             }
         }
 
-        private static void WriteEvents(TestDevice device, params object[] events) =>
-            System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), Newtonsoft.Json.JsonConvert.SerializeObject(new
-            {
-                Calendars = new[] { new { ExternalID = "work", Name = "Work", CanEditEvents = true } },
-                Events = events
-            }));
 
         [Fact]
         public void SearchOptionsAreSavedAndCloseThePage()

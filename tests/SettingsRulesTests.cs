@@ -16,20 +16,12 @@ namespace PrinoTra.Tests
     /// </summary>
     public class SettingsRulesTests
     {
-        private static async Task<SettingsService> Load()
-        {
-            EnsureResourceLoader();
-            var service = new SettingsService(new HelperService());
-            await service.InitializeApp();
-            return service;
-        }
-
         [Fact]
         public async Task FirstRunSeedsDefaultsThatSaveReloadAndClear()
         {
             using (var device = new TestDevice())
             {
-                var service = await Load();
+                var service = await LoadSettings();
                 Assert.True(File.Exists(device.SettingsFile));
                 var settings = service.GetSettings();
                 Assert.Null(settings.CurrentCalendar);
@@ -40,13 +32,13 @@ namespace PrinoTra.Tests
                 settings.IsShowOccupiedEvents = true;
                 settings.CommonDurations.Add(new CommonDuration { Minutes = 30, IsSelectedInList = true });
                 await service.SaveSettings();
-                var reloaded = await Load();
+                var reloaded = await LoadSettings();
                 Assert.True(reloaded.GetSettings().IsShowOccupiedEvents);
                 Assert.Equal(30, reloaded.GetSelectedCommonDuration().Minutes);
 
                 await reloaded.ClearSettings();
                 Assert.False(File.Exists(device.SettingsFile));
-                Assert.False((await Load()).GetSettings().IsShowOccupiedEvents);
+                Assert.False((await LoadSettings()).GetSettings().IsShowOccupiedEvents);
             }
         }
 
@@ -55,7 +47,7 @@ namespace PrinoTra.Tests
         {
             using (new TestDevice(Plan()))
             {
-                var service = await Load();
+                var service = await LoadSettings();
                 var daysOff = new DaysOffViewModel(null, service, new CalendarService(service, null));
                 var overtime = new OvertimeViewModel(null, service, new CalendarService(service, null));
                 var dates = new[] { Today.AddDays(400), Today.AddDays(3), Today.AddDays(1), Today.AddDays(-1), Today.AddDays(3) };
@@ -93,7 +85,7 @@ namespace PrinoTra.Tests
         {
             using (var device = new TestDevice(Plan()))
             {
-                var service = await Load();
+                var service = await LoadSettings();
                 var durations = new CommonAppointmentDurationsViewModel(null, service);
                 durations.OnNavigatedTo(null);
                 foreach (var minutes in new[] { 30, 15, 60, 45, 30, 0 })

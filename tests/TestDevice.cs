@@ -30,17 +30,23 @@ namespace PrinoTra.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "local"));
             Environment.SetEnvironmentVariable("DEVICE_DATA", Folder);
             Environment.SetEnvironmentVariable("DEVICE_DENY", null);
+            WriteEvents(events);
+            if (settings != null) File.WriteAllText(SettingsFile, JsonConvert.SerializeObject(settings));
+        }
+
+        public string Folder { get; }
+        public string SettingsFile => Path.Combine(Folder, "local", "appSettings.json");
+
+        /// <summary>Replaces the phone's events; the two calendars stay.</summary>
+        public void WriteEvents(params object[] events)
+        {
             var calendars = new[]
             {
                 new { ExternalID = "work", Name = "Work", AccountName = "me@example.org", Color = "#3ACC6C", CanEditEvents = true },
                 new { ExternalID = "holidays", Name = "Holidays", AccountName = "me@example.org", Color = "#FF6585", CanEditEvents = false }
             };
             File.WriteAllText(Path.Combine(Folder, "calendars.json"), JsonConvert.SerializeObject(new { Calendars = calendars, Events = events }));
-            if (settings != null) File.WriteAllText(SettingsFile, JsonConvert.SerializeObject(settings));
         }
-
-        public string Folder { get; }
-        public string SettingsFile => Path.Combine(Folder, "local", "appSettings.json");
 
         /// <summary>A busy event of the "work" calendar, as calendars.json holds it.</summary>
         public static object Busy(string id, DateTime start, DateTime end, bool allDay = false) =>
@@ -72,6 +78,15 @@ namespace PrinoTra.Tests
         public static void EnsureResourceLoader()
         {
             if (ResourceLoader.Instance == null) new ResourceLoader(new ResourceManager("PrinoTra.Resx.AppResources", typeof(App).Assembly));
+        }
+
+        /// <summary>The settings service as the app starts it, over this device's local storage.</summary>
+        public static async System.Threading.Tasks.Task<ServiceImpelementations.SettingsService> LoadSettings()
+        {
+            EnsureResourceLoader();
+            var service = new ServiceImpelementations.SettingsService(new ServiceImpelementations.HelperService());
+            await service.InitializeApp();
+            return service;
         }
 
         /// <summary>Starts the app as the example does and waits until it is idle.</summary>
