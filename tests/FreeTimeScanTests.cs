@@ -62,6 +62,7 @@ namespace PrinoTra.Tests
             var events = await Scan(Plan(), Day.AddHours(10).AddMinutes(30), Day.GetEndOfDay());
 
             Assert.Equal(new[] { $"{Day:MM-dd} 10:30-23:59" }, Slots(events));
+            Assert.Empty(await Scan(Plan(s => s.CurrentCalendar = null), Day, Day.GetEndOfDay()));
         }
 
         [Fact]

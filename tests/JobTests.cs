@@ -25,13 +25,28 @@ namespace PrinoTra.Tests
         {
             using (var device = new TestDevice())
             {
-                var screen = device.Start().Screen();
+                var phone = device.Start();
+                var screen = phone.Screen();
 
                 Assert.Contains("tabs: 1 Instant search [selected] | 2 Agenda | 3 Calendar", screen);
                 Assert.Contains("Calendar and working plan are required", screen);
                 Assert.Null(device.SavedSettings.CurrentCalendar);
+
+                // Each tab shows the prompt from the main thread.
+                var offMainThread = new System.Collections.Generic.List<string>();
+                var tabs = phone.OnMain(() => Tabs().Children.Select(p => (System.ComponentModel.INotifyPropertyChanged)p.BindingContext).ToList());
+                tabs.ForEach(t => t.PropertyChanged += (_, e) => { if (Xamarin.Forms.Device.IsInvokeRequired) lock (offMainThread) offMainThread.Add(e.PropertyName); });
+                foreach (var tab in new[] { 2, 3, 1 })
+                {
+                    phone.Tab(tab);
+                    Assert.Contains("Calendar and working plan are required", phone.Screen());
+                }
+                Assert.Empty(offMainThread);
             }
         }
+
+        private static Xamarin.Forms.TabbedPage Tabs() =>
+            Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<Xamarin.Forms.TabbedPage>().Last();
 
         [Fact]
         public void InstantSearchShowsTheClosestSlotAndRefreshes()
@@ -82,6 +97,12 @@ namespace PrinoTra.Tests
                 phone.Tap("Create appointment");
 
                 Assert.Contains("== Add appointment ==", phone.Screen());
+
+                // A calendar store that can't be read ends the loading.
+                phone.Back();
+                System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), "not json");
+                phone.Tap("{Refresh}");
+                Assert.False(phone.OnMain(() => ((ViewModels.Search.CalendarViewModel)Tabs().CurrentPage.BindingContext).IsLoading));
             }
         }
 
@@ -109,6 +130,17 @@ namespace PrinoTra.Tests
                 var screen = phone.Screen();
                 Assert.Contains("tabs: 1 Instant search", screen);
                 Assert.Contains("10:00 - 11:30", screen);
+
+                // A refused write is shown as such and the page stays.
+                phone.Tap("Create appointment");
+                phone.Enter("Summary", "Refused");
+                var store = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(device.Folder, "calendars.json")));
+                store["Calendars"][0]["CanEditEvents"] = false;
+                System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), store.ToString());
+                phone.Tap("Add appointment");
+                Assert.Contains("Calendar 'Work' is read-only.", phone.Screen());
+                Assert.Contains("== Add appointment ==", phone.Screen());
+                Assert.DoesNotContain(device.SavedEvents, e => (string)e["Name"] == "Refused");
             }
         }
 
@@ -301,7 +333,10 @@ namespace PrinoTra.Tests
                 var phone = device.Start();
                 phone.Tap("{Cogs}");
                 phone.Tap("Language");
+                // A text handed out again follows the language too.
+                var settingsText = Resx.ResourceLoader.Instance["SETTINGS"];
                 phone.Tap("Ελληνικά");
+                Assert.Equal("Ρυθμίσεις", settingsText.Value);
 
                 var screen = phone.Screen();
                 Assert.Contains("tabs: 1 Άμεση αναζήτηση [selected] | 2 Ατζέντα | 3 Ημερολόγιο", screen);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using PrinoTra.Models;
@@ -34,13 +35,16 @@ namespace PrinoTra.Controls {
 
             thisView.workingHours.ItemsSource = WorkHours;
 
+            // The replaced collection stops updating this view.
+            if (oldValue is ObservableCollection<WorkPeriod> oldWorkHours)
+                oldWorkHours.CollectionChanged -= thisView.WorkHours_CollectionChanged;
             if (WorkHours != null) {
-                // The handler is never detached, so an old collection still updates this view
-                // after WorkHours is replaced.
-                WorkHours.CollectionChanged += (s, e) => thisView.ToggleNoWorkingHoursWarning();
+                WorkHours.CollectionChanged += thisView.WorkHours_CollectionChanged;
             }
             thisView.ToggleNoWorkingHoursWarning();
         }
+
+        private void WorkHours_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => ToggleNoWorkingHoursWarning();
 
         private void timePicker_PropertyChanged(object sender, PropertyChangedEventArgs e) {
             validationLabel.IsVisible = !IsWorkPeriodsCorrect();

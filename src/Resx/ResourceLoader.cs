@@ -37,13 +37,13 @@ namespace PrinoTra.Resx
 
         public StringResource GetStringResource(string resourceName)
         {
-            string value = manager.GetString(resourceName, cultureInfo);
-            // A new object is returned on every call, but only the first one for each key is kept
-            // for later culture updates.
-            var sr = new StringResource(resourceName, value);
+            // The object handed out first for a key is returned again, so every caller holds one
+            // that culture updates reach.
+            var sr = resources.FirstOrDefault(r => r.Key == resourceName);
 
-            if (!resources.Any(r => r.Key == resourceName))
+            if (sr == null)
             {
+                sr = new StringResource(resourceName, manager.GetString(resourceName, cultureInfo));
                 resources.Add(sr);
             }
 

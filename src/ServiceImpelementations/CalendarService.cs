@@ -92,7 +92,8 @@ namespace PrinoTra.ServiceImpelementations
         /// <summary>
         /// Calls made while a task is running get that same task back, even if the range differs.
         /// Within five minutes of the last start, the cached events are returned and the from/until
-        /// arguments are ignored. ResetSpareTimeCalculationTime clears that window.
+        /// arguments are ignored. ResetSpareTimeCalculationTime or a failed calculation clears that
+        /// window.
         /// </summary>
         public Task<IEnumerable<Event>> CalculateSpareTime(DateTime from, DateTime until)
         {
@@ -107,9 +108,9 @@ namespace PrinoTra.ServiceImpelementations
                 previousSearchTimestamp = DateTime.Now;
                 calculateSpareTimeTask = CalculateSpareTimeCore(from, until);
 
-                // Reading Result in the continuation throws if the task faulted. In that case
-                // recentEvents keeps its old value.
-                calculateSpareTimeTask.ContinueWith(r => recentEvents = r.Result);
+                // A failed calculation keeps no result: the window is cleared so the next call
+                // calculates again.
+                calculateSpareTimeTask.ContinueWith(r => { if (r.IsFaulted) previousSearchTimestamp = null; else recentEvents = r.Result; });
             }
             return calculateSpareTimeTask;
         }
@@ -145,7 +146,8 @@ namespace PrinoTra.ServiceImpelementations
             Settings appSettings = settingsService.GetSettings();
             DateTime dateFromCompleteDay = from.GetStartOfDay();
             DateTime dateUntilCompleteDay = until.GetEndOfDay();
-            // Throws a NullReferenceException if no current calendar is set in the settings.
+            // Without a chosen calendar there is nothing to search.
+            if (appSettings.CurrentCalendar == null) return new List<Event>();
             string calendarId = appSettings.CurrentCalendar.Id;
 
             PermissionStatus permissions = await RequestPermissionIfRequiredAsync();

@@ -123,11 +123,20 @@ namespace PrinoTra.ViewModels.Add
             var start = new DateTime(this.start.Year, this.start.Month, this.start.Day, Time.Hours, Time.Minutes, 0);
             var end = start.AddMinutes(Duration);
             IsLoading = true;
-            // The continuation runs however the create task ends, so the reset, message and
-            // navigation follow either outcome.
+            // A failed create shows its error and stays on the page; otherwise the reset, message
+            // and navigation follow.
             calendarService.CreateAppointment(start, end, Summary, Description, currentCalendar.Id)
-                .ContinueWith(_ =>
+                .ContinueWith(t =>
                 {
+                    if (t.IsFaulted)
+                    {
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            messageService.LongAlert(t.Exception.GetBaseException().Message);
+                            IsLoading = false;
+                        });
+                        return;
+                    }
                     // Free time is recalculated so it accounts for the new appointment.
                     calendarService.ResetSpareTimeCalculationTime();
                     // The continuation runs off the UI thread, so the alert and the bound

@@ -79,8 +79,8 @@ namespace PrinoTra.ViewModels.Configuration
             {
                 calendarService.GetAndValidateAvailableCalendars().ContinueWith((r) =>
                 {
-                    // Reading Result rethrows if the lookup failed, and then the list is never set
-                    // and IsLoading stays true.
+                    // A failed lookup only ends the loading state.
+                    if (r.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                     List<Calendar> calendars = r.Result;
 
                     Device.BeginInvokeOnMainThread(() =>

@@ -142,9 +142,9 @@ namespace PrinoTra.ViewModels.Configuration
         {
             IsLoading = true;
 
-            // The list is built on a background continuation after a one-second delay. IsLoading
-            // stays true until the end.
-            Task.Delay(1000).ContinueWith((r) =>
+            // The list is built after a one-second delay on the main thread, where days are also
+            // added and removed. IsLoading stays true until the end.
+            Task.Delay(1000).ContinueWith((r) => Device.BeginInvokeOnMainThread(() =>
             { 
                 var settings = settingsService.GetSettings();
 
@@ -194,7 +194,7 @@ namespace PrinoTra.ViewModels.Configuration
                 {
                     IsLoading = false;
                 });
-            });
+            }));
         }
 
         public void AddCurrentDateAsDayOff()

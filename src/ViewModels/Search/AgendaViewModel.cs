@@ -176,6 +176,8 @@ namespace PrinoTra.ViewModels.Search
 
             calendarService.GetAndValidateAvailableCalendars().ContinueWith(r =>
             {
+                // A failed lookup or calculation only ends the loading state.
+                if (r.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                 List<Calendar> calendars = r.Result;
 
                 // Spare time is calculated only when a calendar is selected and not stale.
@@ -191,6 +193,7 @@ namespace PrinoTra.ViewModels.Search
 
                     calendarService.CalculateSpareTime(DateTime.Now, selectedDateUntilOption.DateUntil).ContinueWith(r1 =>
                     {
+                        if (r1.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                         var events = r1.Result;
                         // A null Minutes means no minimum length. When busy periods are shown they
                         // are always kept, and only free slots are filtered by length. Otherwise
@@ -236,9 +239,9 @@ namespace PrinoTra.ViewModels.Search
                 }
                 else
                 {
-                    Device.BeginInvokeOnMainThread(() =>
+                    Task.Delay(500).ContinueWith(t =>
                     {
-                        Task.Delay(500).ContinueWith(t =>
+                        Device.BeginInvokeOnMainThread(() =>
                         {
                             if (IsActive)
                             {

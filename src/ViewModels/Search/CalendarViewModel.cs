@@ -159,8 +159,8 @@ namespace PrinoTra.ViewModels.Search
             var selectedDuration = settingsService.GetSelectedCommonDuration();
             calendarService.GetAndValidateAvailableCalendars().ContinueWith(r =>
             {
-                // Result rethrows the task's failure as an AggregateException, which ends this
-                // continuation.
+                // A failed lookup or calculation only ends the loading state.
+                if (r.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                 var availableCalendars = r.Result;
                 // Free time is only calculated when a calendar is selected and it is not stale.
                 // Otherwise the page shows the configuration or stale-calendar state.
@@ -177,6 +177,7 @@ namespace PrinoTra.ViewModels.Search
 
                     calendarService.CalculateSpareTime(start, selectedDateUntilOption.DateUntil).ContinueWith(r1 =>
                     {
+                        if (r1.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                         var events = r1.Result.Where(e => e.IsAvailable);
 
                         if (selectedDuration.Minutes.HasValue)
@@ -229,9 +230,9 @@ namespace PrinoTra.ViewModels.Search
                 }
                 else
                 {
-                    Device.BeginInvokeOnMainThread(() =>
+                    Task.Delay(500).ContinueWith(t =>
                     {
-                        Task.Delay(500).ContinueWith(t =>
+                        Device.BeginInvokeOnMainThread(() =>
                         {
                             if (IsActive)
                             {

@@ -211,6 +211,8 @@ namespace PrinoTra.ViewModels.Search
 
             calendarService.GetAndValidateAvailableCalendars().ContinueWith((r) =>
             {
+                // A failed lookup or calculation only ends the loading state.
+                if (r.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                 List<Models.Calendar> availableCalendars = r.Result;
 
                 // The search runs only when a calendar is chosen and not stale; a null calendar or
@@ -225,6 +227,7 @@ namespace PrinoTra.ViewModels.Search
                     var selectedDateUntilOption = dateUntilOptions[appSettings.SelectedDateUntilOptionIndex];
                     calendarService.CalculateSpareTime(DateTime.Now, selectedDateUntilOption.DateUntil).ContinueWith((r1) =>
                     {
+                        if (r1.IsFaulted) { Device.BeginInvokeOnMainThread(() => IsLoading = false); return; }
                         // Only available slots count. When Minutes is set, shorter slots are
                         // dropped: with 30, a 20-minute slot is skipped and a 30-minute one is
                         // kept. When Minutes is null, no length filter applies.
@@ -264,11 +267,11 @@ namespace PrinoTra.ViewModels.Search
                 }
                 else
                 {
-                    Device.BeginInvokeOnMainThread(() =>
+                    Task.Delay(500).ContinueWith((t) =>
                     {
                         if (IsActive)
                         {
-                            Task.Delay(500).ContinueWith((t) =>
+                            Device.BeginInvokeOnMainThread(() =>
                             {
                                 IsInvalidCalendarOptionsShown = !_isValidCalendarOptionsShown;
 
