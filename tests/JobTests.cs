@@ -100,7 +100,7 @@ namespace PrinoTra.Tests
 
                 // A calendar store that can't be read ends the loading.
                 phone.Back();
-                System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), "not json");
+                System.IO.File.WriteAllText(device.CalendarsFile, "not json");
                 phone.Tap("{Refresh}");
                 Assert.False(phone.OnMain(() => ((ViewModels.Search.CalendarViewModel)Tabs().CurrentPage.BindingContext).IsLoading));
             }
@@ -134,9 +134,9 @@ namespace PrinoTra.Tests
                 // A refused write is shown as such and the page stays.
                 phone.Tap("Create appointment");
                 phone.Enter("Summary", "Refused");
-                var store = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(device.Folder, "calendars.json")));
+                var store = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(device.CalendarsFile));
                 store["Calendars"][0]["CanEditEvents"] = false;
-                System.IO.File.WriteAllText(System.IO.Path.Combine(device.Folder, "calendars.json"), store.ToString());
+                System.IO.File.WriteAllText(device.CalendarsFile, store.ToString());
                 phone.Tap("Add appointment");
                 Assert.Contains("Calendar 'Work' is read-only.", phone.Screen());
                 Assert.Contains("== Add appointment ==", phone.Screen());

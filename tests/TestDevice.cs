@@ -36,6 +36,7 @@ namespace PrinoTra.Tests
 
         public string Folder { get; }
         public string SettingsFile => Path.Combine(Folder, "local", "appSettings.json");
+        public string CalendarsFile => Path.Combine(Folder, "calendars.json");
 
         /// <summary>Replaces the phone's events; the two calendars stay.</summary>
         public void WriteEvents(params object[] events)
@@ -45,7 +46,7 @@ namespace PrinoTra.Tests
                 new { ExternalID = "work", Name = "Work", AccountName = "me@example.org", Color = "#3ACC6C", CanEditEvents = true },
                 new { ExternalID = "holidays", Name = "Holidays", AccountName = "me@example.org", Color = "#FF6585", CanEditEvents = false }
             };
-            File.WriteAllText(Path.Combine(Folder, "calendars.json"), JsonConvert.SerializeObject(new { Calendars = calendars, Events = events }));
+            File.WriteAllText(CalendarsFile, JsonConvert.SerializeObject(new { Calendars = calendars, Events = events }));
         }
 
         /// <summary>A busy event of the "work" calendar, as calendars.json holds it.</summary>
@@ -94,7 +95,7 @@ namespace PrinoTra.Tests
 
         public Settings SavedSettings => JsonConvert.DeserializeObject<Settings>(File.ReadAllText(SettingsFile));
 
-        public JArray SavedEvents => (JArray)JObject.Parse(File.ReadAllText(Path.Combine(Folder, "calendars.json")))["Events"];
+        public JArray SavedEvents => (JArray)JObject.Parse(File.ReadAllText(CalendarsFile))["Events"];
 
         public void Dispose()
         {
