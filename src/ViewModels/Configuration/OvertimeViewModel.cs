@@ -194,13 +194,13 @@ namespace PrinoTra.ViewModels.Configuration
         }
 
         /// <summary>
-        /// Rebuilds InclusionDays from the settings after a one-second delay on a background
-        /// thread. The collection and IsLoading are set back on the main thread.
+        /// Rebuilds InclusionDays from the settings after a one-second delay on the main thread,
+        /// where days are also added and removed.
         /// </summary>
         private void FillInclusions()
         {
             IsLoading = true;
-            Task.Delay(1000).ContinueWith(r =>
+            Task.Delay(1000).ContinueWith(r => Device.BeginInvokeOnMainThread(() =>
             {
                 Settings settings = settingsService.GetSettings();
                 if (settings.ExceptionYears != null)
@@ -232,7 +232,7 @@ namespace PrinoTra.ViewModels.Configuration
                 {
                     IsLoading = false;
                 });
-            });
+            }));
 
         }
         public override void OnNavigatedFrom(INavigationParameters parameters)
