@@ -34,10 +34,7 @@ namespace PCLStorage
         {
             get
             {
-                var device = Environment.GetEnvironmentVariable("DEVICE_DATA");
-                if (string.IsNullOrEmpty(device))
-                    device = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "device");
-                return new LocalFolder(System.IO.Path.Combine(device, "local"));
+                return new LocalFolder(DeviceFolder.Combine("local"));
             }
         }
     }

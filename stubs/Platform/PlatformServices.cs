@@ -189,10 +189,7 @@ namespace Platform
     {
         static string Full(string path)
         {
-            var device = Environment.GetEnvironmentVariable("DEVICE_DATA");
-            if (string.IsNullOrEmpty(device))
-                device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "device");
-            return Path.Combine(Directory.CreateDirectory(Path.Combine(device, "isolated")).FullName, path);
+            return Path.Combine(Directory.CreateDirectory(DeviceFolder.Combine("isolated")).FullName, path);
         }
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));

@@ -55,10 +55,7 @@ namespace Plugin.Calendars
         {
             get
             {
-                var device = Environment.GetEnvironmentVariable("DEVICE_DATA");
-                if (string.IsNullOrEmpty(device))
-                    device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "device");
-                return Path.Combine(device, "calendars.json");
+                return DeviceFolder.Combine("calendars.json");
             }
         }
 

@@ -28,10 +28,7 @@ namespace Plugin.Permissions
         {
             get
             {
-                var device = Environment.GetEnvironmentVariable("DEVICE_DATA");
-                if (string.IsNullOrEmpty(device))
-                    device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "device");
-                return Path.Combine(device, "permissions.json");
+                return DeviceFolder.Combine("permissions.json");
             }
         }
 
