@@ -440,6 +440,15 @@ namespace PrinoTra.Resx {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to OTHER.
+        /// </summary>
+        internal static string OTHER {
+            get {
+                return ResourceManager.GetString("OTHER", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Overtime.
         /// </summary>
         internal static string OVERTIME {

@@ -73,7 +73,7 @@ namespace PrinoTra.Views.Configuration
             stack.Children.Add(new Label
             {
                 Style = (Style)FindStaticResource("SettingsSectionLabelStyle"),
-                Text = "OTHER"
+                Text = ResourceLoader.Instance.GetString("OTHER")
             });
 
             stack.Children.Add(CreateSettingRow("LanguagesCommand", "Translate", "[LANGUAGE].Value"));
