@@ -7,7 +7,7 @@ namespace PrinoTra.Views.Search {
     
     
     public partial class AgendaPage : global::Xamarin.Forms.ContentPage {
-        private sealed partial class m {
+        private sealed partial class ItemTemplateLoader {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {

@@ -129,8 +129,8 @@ namespace PrinoTra.Views.Search
             // The item template finds the list by name to reach the page's view model.
             Xamarin.Forms.Internals.NameScope.SetNameScope(this, new Xamarin.Forms.Internals.NameScope());
             Xamarin.Forms.Internals.NameScope.GetNameScope(this).RegisterName("events", events);
-            events.GroupHeaderTemplate = LoadDataTemplate();
-            events.ItemTemplate = new DataTemplate(new m { parentValues = new object[] { events, contentGrid, rootGrid, this } }.LoadDataTemplate);
+            events.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            events.ItemTemplate = new DataTemplate(new ItemTemplateLoader { parentValues = new object[] { events, contentGrid, rootGrid, this } }.LoadDataTemplate);
 
             contentGrid.Children.Add(events);
             rootGrid.Children.Add(contentGrid);

@@ -19,7 +19,7 @@ namespace PrinoTra.Views.Search
         /// <summary>
         /// The factory runs once per header row, so each row gets its own grid and label.
         /// </summary>
-        DataTemplate LoadDataTemplate () => new DataTemplate(() =>
+        DataTemplate CreateGroupHeaderTemplate() => new DataTemplate(() =>
         {
             var grid = new Grid() { BackgroundColor = (Color)FindResource("PrimaryLighterColor"), Padding = new Thickness(0, 8) };
             var dayLabel = new Label() { Style = (Style)FindResource("DescriptionLabelStyle"), TextColor = (Color)FindResource("Gray-800"), HorizontalOptions = LayoutOptions.StartAndExpand, Margin = new Thickness(8, 0, 0, 0) };
