@@ -75,7 +75,7 @@ namespace PrinoTra.Controls
         /// or a subclass of it. Setting null removes the button's command.
         /// </summary>
         public static readonly BindableProperty GoToConfigurationCommandProperty =
-        BindableProperty.Create("GoToConfigurationCommand", typeof(Command), typeof(ConfigurationRequiredControl), null, propertyChanged: GoToConfigurationCommandgPropertyChanged);
+        BindableProperty.Create("GoToConfigurationCommand", typeof(Command), typeof(ConfigurationRequiredControl), null, propertyChanged: GoToConfigurationCommandPropertyChanged);
         public Command GoToConfigurationCommand
         {
             get => (Command)GetValue(GoToConfigurationCommandProperty);
@@ -135,7 +135,7 @@ namespace PrinoTra.Controls
             // through this property.
             thecontrol.SettingsButton.TextInternal = stringValue;
         }
-        private static void GoToConfigurationCommandgPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void GoToConfigurationCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
             var commandValue = (Command)newValue;

@@ -154,9 +154,9 @@ namespace PrinoTra.ServiceImpelementations
             if (permissions != PermissionStatus.Granted) return new List<Event>();
 
             Plugin.Calendars.Abstractions.Calendar calendar = await CrossCalendars.Current.GetCalendarByIdAsync(calendarId);
-            IList<Plugin.Calendars.Abstractions.CalendarEvent> _allEvents = await CrossCalendars.Current.GetEventsAsync(calendar, dateFromCompleteDay, dateUntilCompleteDay);
+            IList<Plugin.Calendars.Abstractions.CalendarEvent> allEvents = await CrossCalendars.Current.GetEventsAsync(calendar, dateFromCompleteDay, dateUntilCompleteDay);
 
-            IEnumerable<Event> events = _allEvents.Select(ce => MapCrossCalendarEventToEvent(ce));
+            IEnumerable<Event> events = allEvents.Select(ce => MapCrossCalendarEventToEvent(ce));
             // When this setting is on, all-day events are dropped, so their days count as free.
             if (appSettings.IsIgnoreAllDayEvents) events = events.Where(e => e.IsDayEvent == false);
 
@@ -267,14 +267,14 @@ namespace PrinoTra.ServiceImpelementations
             // events are kept even if they began earlier.
             results = results.Where(e => e.Start != e.End && (!e.IsAvailable || (e.IsAvailable && e.Start >= from))).ToList();
             List<Event> multidayEvents = results.Where(e => !e.IsAvailable && e.IsMultyDayEvent).ToList();
-            multidayEvents.ForEach(mdE =>
+            multidayEvents.ForEach(multidayEvent =>
             {
                 // Adds one copy per following day of a multi-day busy event. Each copy keeps the
                 // original Start and End but gets its own Day.
-                List<DateTime> dates = Helpers.GetDatesOfPeriod(mdE.Start.AddDays(1), mdE.End);
+                List<DateTime> dates = Helpers.GetDatesOfPeriod(multidayEvent.Start.AddDays(1), multidayEvent.End);
                 foreach (DateTime date in dates)
                 {
-                    Event cloned = Clone(mdE, date);
+                    Event cloned = Clone(multidayEvent, date);
                     results.Add(cloned);
                 }
             });

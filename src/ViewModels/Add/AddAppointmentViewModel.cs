@@ -149,7 +149,7 @@ namespace PrinoTra.ViewModels.Add
                         IsLoading = false;
                     });
                     // Going back waits 500 ms after the alert is queued, again on the main thread.
-                    Task.Delay(500).ContinueWith(_1 =>
+                    Task.Delay(500).ContinueWith(r =>
                     {
                         Device.BeginInvokeOnMainThread(() => NavigationService.GoBackAsync());
                     });

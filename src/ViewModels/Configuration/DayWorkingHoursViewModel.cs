@@ -127,7 +127,7 @@ namespace PrinoTra.ViewModels.Configuration
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            PropertyChanged += WeekDayViewModel_PropertyChanged;
+            PropertyChanged += DayWorkingHoursViewModel_PropertyChanged;
             // WorkHours must already be set by Initialize. This unsubscribes in OnNavigatedFrom.
             WorkHours.CollectionChanged += WorkHours_CollectionChanged;
 
@@ -142,11 +142,11 @@ namespace PrinoTra.ViewModels.Configuration
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            PropertyChanged -= WeekDayViewModel_PropertyChanged;
+            PropertyChanged -= DayWorkingHoursViewModel_PropertyChanged;
             WorkHours.CollectionChanged -= WorkHours_CollectionChanged;
         }
 
-        private void WeekDayViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void DayWorkingHoursViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(IsExclusion))
             {

@@ -133,7 +133,7 @@ namespace PrinoTra.ViewModels.Configuration
             FillExclusions();
             // This subscribes on every visit and unsubscribes in OnNavigatedFrom, so handlers do
             // not pile up.
-            PropertyChanged += OvertimeViewModel_PropertyChanged;
+            PropertyChanged += DaysOffViewModel_PropertyChanged;
 
             base.OnNavigatedTo(parameters);
         }
@@ -285,13 +285,13 @@ namespace PrinoTra.ViewModels.Configuration
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            PropertyChanged -= OvertimeViewModel_PropertyChanged;
+            PropertyChanged -= DaysOffViewModel_PropertyChanged;
 
             // The list is rebuilt by FillExclusions on the next visit.
             ExclusionDays = null;
         }
 
-        private void OvertimeViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void DaysOffViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Toggling past days rebuilds the list with the new filter.
             if (e.PropertyName == nameof(IsPastDaysVisible))

@@ -87,8 +87,8 @@ namespace PrinoTra.ViewModels.Configuration
                 }
                 else
                 {
-                    int oevertimeOrderedExceptionalIndex = settings.ExceptionYears.IndexOf(orderedExceptional);
-                    settings.ExceptionYears.Insert(oevertimeOrderedExceptionalIndex, exceptionYear);
+                    int overtimeOrderedExceptionalIndex = settings.ExceptionYears.IndexOf(orderedExceptional);
+                    settings.ExceptionYears.Insert(overtimeOrderedExceptionalIndex, exceptionYear);
                 }
             }
             if (exceptionYear.Inclusions == null)

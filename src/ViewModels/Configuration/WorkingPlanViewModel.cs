@@ -52,10 +52,10 @@ namespace PrinoTra.ViewModels.Configuration
             Settings settings = settingsService.GetSettings();
             // This copies the list but not the WeekDay objects. The labels set below therefore
             // land on the instances held in settings.
-            List<WeekDay> workHour = new List<WeekDay>(settings.WeekDays);
+            List<WeekDay> days = new List<WeekDay>(settings.WeekDays);
             // Each WeekDay's Value doubles as the resource key for its display label.
-            workHour.ForEach(wd => wd.Label = ResourceLoader.Instance.GetString(wd.Value));
-            WeekDays = new List<WeekDay>(workHour);
+            days.ForEach(wd => wd.Label = ResourceLoader.Instance.GetString(wd.Value));
+            WeekDays = new List<WeekDay>(days);
             base.Initialize(parameters);
         }
     }

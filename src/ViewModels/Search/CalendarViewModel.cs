@@ -64,7 +64,7 @@ namespace PrinoTra.ViewModels.Search
             // hooks.
             Task.Delay(500).ContinueWith(r =>
             {
-                PropertyChanged += AgendaViewModel_PropertyChanged;
+                PropertyChanged += CalendarViewModel_PropertyChanged;
             });
         }
 
@@ -272,7 +272,7 @@ namespace PrinoTra.ViewModels.Search
             return eventsCol;
         }
 
-        void AgendaViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void CalendarViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(IsActive))
             {

@@ -33,7 +33,7 @@ namespace PrinoTra.ViewModels.Search
         private bool isLoading;
         private bool isActive;
         private Models.Calendar currentCalendar;
-        private Event closesAvailability;
+        private Event closestAvailability;
         private string searchOptionsUsed;
 
         ISettingsService settingsService;
@@ -115,10 +115,10 @@ namespace PrinoTra.ViewModels.Search
         /// </summary>
         public Event ClosestAvailability
         {
-            get => closesAvailability;
+            get => closestAvailability;
             set
             {
-                SetProperty(ref closesAvailability, value);
+                SetProperty(ref closestAvailability, value);
                 RaisePropertyChanged(nameof(AvailabilityFound));
                 RaisePropertyChanged(nameof(AvailabilityNotFound));
                 RaisePropertyChanged(nameof(AvailabilityInfoDay));
@@ -129,8 +129,8 @@ namespace PrinoTra.ViewModels.Search
         public string AvailabilityInfoDay => ClosestAvailability == null ? "" : ClosestAvailability.EventDate;
         public string AvailabilityInfoTime => ClosestAvailability == null ? "" : ClosestAvailability.EventTime;
 
-        public bool AvailabilityFound => closesAvailability != null;
-        public bool AvailabilityNotFound => closesAvailability == null;
+        public bool AvailabilityFound => closestAvailability != null;
+        public bool AvailabilityNotFound => closestAvailability == null;
 
 
         public bool IsStaleCalendarWarningShown

@@ -147,7 +147,7 @@ namespace PrinoTra.ViewModels.Search
 
                     // Attached on every visit and removed in OnNavigatedFrom; if the page is left
                     // within 200 ms, the handler is attached after removal and stays on.
-                    PropertyChanged += SettingViewModel_PropertyChanged;
+                    PropertyChanged += SearchOptionsViewModel_PropertyChanged;
 
                 });
             });
@@ -157,14 +157,14 @@ namespace PrinoTra.ViewModels.Search
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            PropertyChanged -= SettingViewModel_PropertyChanged;
+            PropertyChanged -= SearchOptionsViewModel_PropertyChanged;
             base.OnNavigatedFrom(parameters);
         }
 
         /// <summary>
         /// Any toggle closes the page at once, so only one change is made per visit.
         /// </summary>
-        private void SettingViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void SearchOptionsViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Settings settings = settingsService.GetSettings();
 
