@@ -40,9 +40,7 @@ namespace PrinoTra.Models
                 var starIndicator = Helpers.IsSameDay(Day, Start) ? string.Empty : "*";
                 var endIndicator = Helpers.IsSameDay(Day, End) ? string.Empty : "*";
 
-                string timeTitle;
-                timeTitle = $"{Start.ToString("HH:mm")}{starIndicator} - {End.ToString("HH:mm")}{endIndicator}";
-                return timeTitle;
+                return $"{Start.ToString(Constants.ShortTimeFormat)}{starIndicator} - {End.ToString(Constants.ShortTimeFormat)}{endIndicator}";
             }
         }
 

@@ -99,14 +99,14 @@ namespace PrinoTra.ViewModels.Add
             var settings = settingsService.GetSettings();
             currentCalendar = settings.CurrentCalendar;
             // The caller must pass "dateTime" holding a DateTime.
-            start = (DateTime) parameters["dateTime"];
+            start = (DateTime) parameters[Constants.NavigationParamDateTime];
             Date = start.ToLongDateString();
             Time = start.TimeOfDay;
             var commonDuration = settingsService.GetSelectedCommonDuration();
             if (commonDuration.Minutes.HasValue)
                 Duration = commonDuration.Minutes.Value;
             else
-                Duration = 15;
+                Duration = Constants.DefaultAppointmentDuration;
             base.OnNavigatedTo(parameters);
         }
 

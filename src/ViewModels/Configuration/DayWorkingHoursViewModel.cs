@@ -86,10 +86,10 @@ namespace PrinoTra.ViewModels.Configuration
 
             // "weekDayValue" carries a weekday value string. "inclusiondDateValue" carries a
             // DateTime.
-            if (parameters.ContainsKey("weekDayValue"))
+            if (parameters.ContainsKey(Constants.NavigationParamWeekDay))
             {
                 IsShowExclusion = true;
-                string day = (string)parameters["weekDayValue"];
+                string day = (string)parameters[Constants.NavigationParamWeekDay];
                 
                 var settings = settingsService.GetSettings();
                 var weekDays = settings.WeekDays;
@@ -103,13 +103,13 @@ namespace PrinoTra.ViewModels.Configuration
                 IsExclusion = weekDay.IsExclusion;
                 WorkHours = weekDay.WorkHours;
             }
-            else if (parameters.ContainsKey("inclusiondDateValue"))
+            else if (parameters.ContainsKey(Constants.NavigationParamInclusionDay))
             {
                 IsShowExclusion = false;
                 IsExclusion = false;
                 weekDay = null;
 
-                DateTime day = (DateTime)parameters["inclusiondDateValue"];
+                DateTime day = (DateTime)parameters[Constants.NavigationParamInclusionDay];
                 var year = day.Year;
 
                 var settings = settingsService.GetSettings();

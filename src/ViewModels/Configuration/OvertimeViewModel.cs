@@ -159,7 +159,7 @@ namespace PrinoTra.ViewModels.Configuration
             NavigationParameters navigationParameters = new NavigationParameters();
             // The receiving page reads the date under this exact key, so the spelling has to
             // match.
-            navigationParameters.Add("inclusiondDateValue", selectedDay.Date);
+            navigationParameters.Add(Constants.NavigationParamInclusionDay, selectedDay.Date);
             NavigationService.NavigateAsync("DayWorkingHoursPage", navigationParameters);
         }
         /// <summary>

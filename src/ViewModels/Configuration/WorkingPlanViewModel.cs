@@ -44,7 +44,7 @@ namespace PrinoTra.ViewModels.Configuration
             if (WeekDays == null)
                 return;
             NavigationParameters navigationParameters = new NavigationParameters();
-            navigationParameters.Add("weekDayValue", selectedWeekDay.Value);
+            navigationParameters.Add(Constants.NavigationParamWeekDay, selectedWeekDay.Value);
             NavigationService.NavigateAsync("DayWorkingHoursPage", navigationParameters);
         }
         public override void Initialize(INavigationParameters parameters)

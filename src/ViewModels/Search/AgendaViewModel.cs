@@ -162,7 +162,7 @@ namespace PrinoTra.ViewModels.Search
             // their start passed as "dateTime".
             if (!currentEvent.IsAvailable) return;
             NavigationParameters navParameters = new NavigationParameters();
-            navParameters.Add("dateTime", currentEvent.Start);
+            navParameters.Add(Constants.NavigationParamDateTime, currentEvent.Start);
             NavigationService.NavigateAsync($"{nameof(Views.Add.AddAppointmentPage)}", navParameters);
         }
 

@@ -148,7 +148,7 @@ namespace PrinoTra.ViewModels.Search
             var navParams = new NavigationParameters();
             // The tapped slot's start time is passed to appointment creation under the key
             // "dateTime".
-            navParams.Add("dateTime", currentEvent.StartTime);
+            navParams.Add(Constants.NavigationParamDateTime, currentEvent.StartTime);
             NavigationService.NavigateAsync("AddAppointmentPage", navParams);
         }
 

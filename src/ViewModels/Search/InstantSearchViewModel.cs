@@ -315,7 +315,7 @@ namespace PrinoTra.ViewModels.Search
         private void GoToAddAppointmentClicked(object obj)
         {
             var navigationParameters = new NavigationParameters();
-            navigationParameters.Add("dateTime", ClosestAvailability.Start);
+            navigationParameters.Add(Constants.NavigationParamDateTime, ClosestAvailability.Start);
             NavigationService.NavigateAsync("AddAppointmentPage", navigationParameters);
         }
 
