@@ -85,61 +85,53 @@ namespace PrinoTra.Controls
         private static void OrientationPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var orientationValue = (StackOrientation)newValue;
-            thecontrol.iconStackPanel.Orientation = orientationValue;
+            thecontrol.iconStackPanel.Orientation = (StackOrientation)newValue;
         }
 
         private static void SvgIconSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var stringValue = (string)newValue;
             // The string is handed to svgIcon.Source unchanged. A null value clears the icon's
             // source.
-            thecontrol.svgIcon.Source = stringValue;
+            thecontrol.svgIcon.Source = (string)newValue;
         }
 
         private static void ConfigurationRequiredStringPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var stringValue = (string)newValue;
-            thecontrol.configurationRequiredString.Text = stringValue;
+            thecontrol.configurationRequiredString.Text = (string)newValue;
         }
         private static void IsStaleCalendarWarningPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var boolValue = (bool)newValue;
             // Visibility and text are independent. The text set through StaleCalendarWarningString
             // is stored either way, but it shows only while this flag is true.
-            thecontrol.staleCalandarWarning.IsVisible = boolValue;
+            thecontrol.staleCalandarWarning.IsVisible = (bool)newValue;
         }
 
         private static void ConfigurationInstructionsStringPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var stringValue = (string)newValue;
-            thecontrol.configurationInstructionsString.Text = stringValue;
+            thecontrol.configurationInstructionsString.Text = (string)newValue;
         }
 
         private static void StaleCalendarWarningStringPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var stringValue = (string)newValue;
-            thecontrol.staleCalandarWarning.Text = stringValue;
+            thecontrol.staleCalandarWarning.Text = (string)newValue;
         }
 
         private static void SettingsStringPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var stringValue = (string)newValue;
             // The value goes to TextInternal, not Text. The button's caption is driven only
             // through this property.
-            thecontrol.SettingsButton.TextInternal = stringValue;
+            thecontrol.SettingsButton.TextInternal = (string)newValue;
         }
         private static void GoToConfigurationCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var thecontrol = bindable as ConfigurationRequiredControl;
-            var commandValue = (Command)newValue;
-            thecontrol.SettingsButton.Command = commandValue;
+            thecontrol.SettingsButton.Command = (Command)newValue;
         }
         public ConfigurationRequiredControl()
         {

@@ -31,15 +31,15 @@ namespace PrinoTra.Controls {
 
         static void OnWorkHoursChanged(BindableObject bindable, object oldValue, object newValue) {
             var thisView = bindable as WorkingHoursEditorControl;
-            var WorkHours = newValue as ObservableCollection<WorkPeriod>;
+            var newWorkHours = newValue as ObservableCollection<WorkPeriod>;
 
-            thisView.workingHours.ItemsSource = WorkHours;
+            thisView.workingHours.ItemsSource = newWorkHours;
 
             // The replaced collection stops updating this view.
             if (oldValue is ObservableCollection<WorkPeriod> oldWorkHours)
                 oldWorkHours.CollectionChanged -= thisView.WorkHours_CollectionChanged;
-            if (WorkHours != null) {
-                WorkHours.CollectionChanged += thisView.WorkHours_CollectionChanged;
+            if (newWorkHours != null) {
+                newWorkHours.CollectionChanged += thisView.WorkHours_CollectionChanged;
             }
             thisView.ToggleNoWorkingHoursWarning();
         }
@@ -54,10 +54,7 @@ namespace PrinoTra.Controls {
         /// Equal times are rejected, so a period always has From strictly before To.
         /// </summary>
         private bool IsWorkPeriodsCorrect() {
-            TimeSpan from = timePickerFrom.Time;
-            TimeSpan to = timePickerTo.Time;
-
-            return from < to;
+            return timePickerFrom.Time < timePickerTo.Time;
         }
 
         private void addButton_Clicked(object sender, EventArgs e) {

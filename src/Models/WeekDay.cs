@@ -82,9 +82,7 @@ namespace PrinoTra.Models
         /// </summary>
         public override string ToString()
         {
-            string f = Helpers.GetShortTimeString(From);
-            string t = Helpers.GetShortTimeString(To);
-            return $"{f} - {t}";
+            return $"{Helpers.GetShortTimeString(From)} - {Helpers.GetShortTimeString(To)}";
         }
     }
 }

@@ -274,8 +274,7 @@ namespace PrinoTra.ServiceImpelementations
                 List<DateTime> dates = Helpers.GetDatesOfPeriod(multidayEvent.Start.AddDays(1), multidayEvent.End);
                 foreach (DateTime date in dates)
                 {
-                    Event cloned = Clone(multidayEvent, date);
-                    results.Add(cloned);
+                    results.Add(Clone(multidayEvent, date));
                 }
             });
             return results.OrderBy(r => r.Start);
@@ -303,7 +302,7 @@ namespace PrinoTra.ServiceImpelementations
 
         private Event CreateNewAvailabilityEvent(DateTime startTime)
         {
-            Event newEvent = new Event()
+            return new Event()
             {
                 ExternalId = Guid.NewGuid().ToString(),
                 IsAvailable = true,
@@ -313,7 +312,6 @@ namespace PrinoTra.ServiceImpelementations
                 End = startTime,
                 Summary = "---"
             };
-            return newEvent;
         }
 
         private bool IsInWorkingHours(DateTime currentTime, List<WorkPeriod> workHours)

@@ -57,9 +57,7 @@ namespace PrinoTra.ServiceImpelementations
 
             // With an empty list or no selection this returns the shared "any" entry, whose
             // Minutes is null.
-            var c = appSettings.CommonDurations.FirstOrDefault(cd => cd.IsSelectedInList);
-            if (c == null) return anyDuration;
-            return c;
+            return appSettings.CommonDurations.FirstOrDefault(cd => cd.IsSelectedInList) ?? anyDuration;
         }
 
         public Settings GetSettings()

@@ -63,8 +63,7 @@ namespace PrinoTra.ViewModels.Configuration
                 .ContinueWith(r =>
                 {
                     // Result is true only when the user picked the YES button.
-                    bool result = r.Result;
-                    if (result)
+                    if (r.Result)
                     {
                         calendarService.ResetSpareTimeCalculationTime();
                         // Navigation waits for ClearSettings to finish, so the root page loads the

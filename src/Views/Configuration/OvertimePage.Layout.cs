@@ -28,7 +28,7 @@ namespace PrinoTra.Views.Configuration
 			var pageResources = new ResourceDictionary();
 			pageResources.Add(styles);
 
-			((Xamarin.Forms.Internals.IDynamicResourceHandler)this).SetDynamicResource(VisualElement.BackgroundColorProperty, "Gray-White");
+			SetDynamicResource(VisualElement.BackgroundColorProperty, "Gray-White");
 			SetBinding(Page.TitleProperty, new Binding("[OVERTIME].Value", source: Resx.ResourceLoader.Instance));
 			Resources.Add(pageResources);
 			Resources.Add("ThisInverseBoolConverter", new InverseBoolConverter());

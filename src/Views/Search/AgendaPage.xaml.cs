@@ -15,9 +15,8 @@ namespace PrinoTra.Views.Search
 
             BindingContextChanged += (o, e) =>
             {
-                if (BindingContext is AgendaViewModel)
-                    (BindingContext as AgendaViewModel)
-                      .PropertyChanged += AgendaPage_PropertyChanged;
+                if (BindingContext is AgendaViewModel viewModel)
+                    viewModel.PropertyChanged += AgendaPage_PropertyChanged;
             };
         }
 
