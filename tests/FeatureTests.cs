@@ -8,9 +8,10 @@ using static PrinoTra.Tests.TestDevice;
 namespace PrinoTra.Tests
 {
     /// <summary>
-    /// One test a job, each started as the example starts the app: new App() on the phone stand-in.
+    /// One test for each thing the app does, each started as the example starts the app: new App()
+    /// on the phone stand-in.
     /// </summary>
-    public class JobTests
+    public class FeatureTests
     {
         private static readonly CultureInfo English = new CultureInfo("en");
         private static readonly DateTime Tomorrow = Today.AddDays(1);
